@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class CQONItemTuJian : NodeCompleteAction
+{
+    public int itemIndex;
+
+    public override string GetTypeName()
+    {
+        return "沙雕系/解锁道具图鉴";
+    }
+
+    public override void OnComplete()
+    {
+        PlayerPrefs.SetInt("itemislock", 1);
+        FinishActing = true;
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class CQPlayAudioClip:NodeCompleteAction
+{
+    public AudioClip ac;
+
+    AudioSource a;
+
+    void Awake()
+    {
+       
+    }
+
+    public override string GetTypeName()
+    {
+        return "沙雕系/播放声音";
+    }
+
+    public override void OnComplete()
+    {
+      
+        FinishActing = true;
+    }
+}

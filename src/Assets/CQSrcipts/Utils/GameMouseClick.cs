@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class GameMouseClick : MonoBehaviour
+{
+    public GameObject clickgo;
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (Input.GetMouseButtonUp(0))
+        {
+            Vector3 ccc = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Instantiate(clickgo, transform).transform.position = new Vector3(ccc.x, ccc.y, transform.position.z);
+        }
+    }
+}

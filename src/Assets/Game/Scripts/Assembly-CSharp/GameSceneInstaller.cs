@@ -1,0 +1,11 @@
+using UnityEngine;
+using Zenject;
+
+[CreateAssetMenu(fileName ="GameSceneInstaller",menuName ="Installers/GameSceneInstaller")]
+public class GameSceneInstaller : ScriptableObjectInstaller<GameSceneInstaller>
+{
+    public override void InstallBindings()
+    {
+        Container.BindInterfacesAndSelfTo<LevelManager>().AsSingle().NonLazy();
+    }
+}

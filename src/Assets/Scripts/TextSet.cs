@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class TextSetHHHHH : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+
+        GetComponent<Text>().font = new Font("Arial");
+        GetComponent<Text>().fontSize = 50;
+
+    }
+	
+	// Update is called once per frame
+	void Update () {
+		
+	}
+}
