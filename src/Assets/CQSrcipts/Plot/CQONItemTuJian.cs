@@ -11,7 +11,7 @@ public class CQONItemTuJian : NodeCompleteAction
 
     public override void OnComplete()
     {
-        PlayerPrefs.SetInt("itemislock", 1);
+        PlayerPrefs.SetInt("itemislock" + itemIndex, 1);
         FinishActing = true;
     }
 }

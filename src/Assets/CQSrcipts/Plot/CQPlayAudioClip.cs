@@ -18,7 +18,7 @@ public class CQPlayAudioClip:NodeCompleteAction
 
     public override void OnComplete()
     {
-      
+        SoundController.instance.PlaySoundEffect(ac);
         FinishActing = true;
     }
 }

@@ -88,11 +88,13 @@ public class GameSceneManager : MonoBehaviour
 
     public async Task ShowFeature(GameObject Feature)
     {
+        _container.InstantiatePrefab(Feature, FeatureRoot.transform);
     }
 
     public async Task CloseCurrentFeature()
     {
-
+        if (FeatureRoot.transform.childCount > 0)
+            Destroy(FeatureRoot.transform.GetChild(FeatureRoot.transform.childCount - 1).gameObject);
     }
 
     public async Task ShowScene(SceneInfoBase scene)
@@ -253,14 +255,14 @@ public class GameSceneManager : MonoBehaviour
 
     public void RestorBuyBtn()
     {
-        InAppPurchseController.GetAndInit().RestorePurchases();
+        InAppPurchseController.GetAndInit(_container).RestorePurchases();
     }
 
 
     public void DesAd()
     {
         if (adm.isDesAd == 1) return;
-        InAppPurchseController.GetAndInit().BuyRemoveAds();
+        InAppPurchseController.GetAndInit(_container).BuyRemoveAds();
     }
 
 

@@ -14,9 +14,10 @@ public class InAppPurchseController : IStoreListener
     private static IExtensionProvider m_StoreExtensionProvider;
     public string RemoveAds = "sbwyx_removeads";
 
-    public static InAppPurchseController GetAndInit()
+    public static InAppPurchseController GetAndInit(DiContainer container)
     {
         InAppPurchseController a = new InAppPurchseController();
+        container.Inject(a);
         a.InitializePurchasing();
         return a;
     }

@@ -31,7 +31,7 @@ public class CommandHandler
         FreeAction
     }
     
-    public void ExecuteCommand(IObservable<Unit> observable, ExecuteType executeType)
+    public void ExecuteCommand(IObservable<Unit> observable, ExecuteType executeType = ExecuteType.AddToQueue)
     {
         observable = observable.DoOnError(e => Debug.Log(e));
         switch (executeType)
