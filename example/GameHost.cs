@@ -17,9 +17,12 @@ public class GameHost
         this.output = output;
     }
 
-    public void Start(string dataPath)
+    public void Start(string dataPath, Action<string> log = null)
     {
+        UniRx.MessageBroker.Default.Clear();
+        DG.Tweening.DOTween.Clear();
         Host.Reset();
+        if (log != null) Host.Logged += log;
         Host.PersistentDataPath = dataPath;
         Host.SetScreen(1080, 1920);
         Scenes.Register();
@@ -32,9 +35,15 @@ public class GameHost
     {
         var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return;
+        try { Deliver(words, line); }
+        catch (Exception e) { Debug.LogError((e.InnerException ?? e).Message); }
+    }
+
+    void Deliver(string[] words, string line)
+    {
         switch (words[0])
         {
-            case "call": Call(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null); Host.Frame(); break;
+            case "call": Host.Invoke(() => Call(Find(words[1]), words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null)); Host.Frame(); break;
             case "down": Host.PointerDown(Find(words[1])); break;
             case "up": Host.PointerUp(Find(words[1])); break;
             case "mouse": Host.SetMousePosition(Num(words[1]), Num(words[2])); Host.Frame(); break;
@@ -42,7 +51,7 @@ public class GameHost
             case "exit": Host.TriggerExit(Find(words[1]), Find(words[2])); Host.Frame(); break;
             case "wait": Host.Run(Num(words[1])); break;
             case "show": Show(Find(words[1]).transform, ""); break;
-            case "quit": Application.Quit(); break;
+            case "quit": Host.Invoke(Application.Quit); break;
             default: output.WriteLine("unknown line: " + line); break;
         }
     }
@@ -91,6 +100,8 @@ public class GameHost
             line += string.Format(CultureInfo.InvariantCulture, " color=({0:0.##},{1:0.##},{2:0.##},{3:0.##})", c.r, c.g, c.b, c.a);
             if (!image.raycastTarget) line += " raycast=off";
         }
+        foreach (var audio in t.GetComponents<AudioSource>().Where(a => a.clip))
+            line += string.Format(CultureInfo.InvariantCulture, " sound={0}{1} volume={2:0.##}", audio.clip.name, audio.isPlaying ? " playing" : "", audio.volume);
         output.WriteLine(line);
         for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), indent + "  ");
     }

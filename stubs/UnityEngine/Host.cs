@@ -46,7 +46,14 @@ namespace UnityEngine
         // ---- host API ----
         public static void SetScreen(int width, int height) { screenWidth = width; screenHeight = height; }
         public static void Post(Action action) => posts.Enqueue(action);
-        public static Coroutine StartCoroutine(IEnumerator routine) { EnterThread(); return StartRoutine(routine, null); }
+        // Runs host code that calls into the game (a button's call) now, as game code: awaits in it come back in frames.
+        public static void Invoke(Action action) => OnThread(action);
+        public static Coroutine StartCoroutine(IEnumerator routine)
+        {
+            Coroutine c = null;
+            OnThread(() => c = StartRoutine(routine, null));
+            return c;
+        }
         public static void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public static void RegisterScene(int buildIndex, Action build) => scenes[buildIndex] = build;
         public static void SetMousePosition(float x, float y) => Input.mousePosition = new Vector3(x, y, 0);
@@ -64,17 +71,15 @@ namespace UnityEngine
         }
 
         // Builds prefab assets (or anything else) with the life cycle held back, as a scene's build action is.
-        public static void BuildAssets(Action build)
+        public static void BuildAssets(Action build) => OnThread(() =>
         {
-            EnterThread();
             suspend++;
             try { build(); } finally { suspend--; }
             foreach (var g in sceneRoots.Concat(keepRoots).ToArray()) Refresh(g);
-        }
+        });
 
-        public static void LoadScene(int buildIndex)
+        public static void LoadScene(int buildIndex) => OnThread(() =>
         {
-            EnterThread();
             if (!scenes.TryGetValue(buildIndex, out var build)) throw new ArgumentException("No scene registered for build index " + buildIndex);
             foreach (var g in sceneRoots.ToArray()) DestroyNow(g);
             sceneRoots.Clear();
@@ -86,32 +91,32 @@ namespace UnityEngine
                 Guard(() => SceneBuilt?.Invoke(roots));
             }
             finally { suspend--; }
-            foreach (var g in sceneRoots.ToArray()) Refresh(g);
-        }
+            foreach (var g in sceneRoots.Concat(keepRoots).ToArray()) Refresh(g);
+        });
 
-        public static void PointerDown(GameObject go) { EnterThread(); Input.down = true; pointerTarget = go; pointerIsDown = true; Frame(); }
-        public static void PointerUp(GameObject go) { EnterThread(); Input.up = true; pointerTarget = go; pointerIsDown = false; Frame(); }
+        public static void PointerDown(GameObject go) { Input.down = true; pointerTarget = go; pointerIsDown = true; Frame(); }
+        public static void PointerUp(GameObject go) { Input.up = true; pointerTarget = go; pointerIsDown = false; Frame(); }
         public static void TriggerEnter(GameObject target, GameObject other) => Trigger(target, other, "OnTriggerEnter2D");
         public static void TriggerExit(GameObject target, GameObject other) => Trigger(target, other, "OnTriggerExit2D");
 
-        static void Trigger(GameObject target, GameObject other, string message)
+        static void Trigger(GameObject target, GameObject other, string message) => OnThread(() =>
         {
-            EnterThread();
             if (!target || !other || !target.activeInHierarchy) return;
             var col = other.GetComponent<Collider2D>() ?? other.AddComponent<BoxCollider2D>();
             foreach (var b in target.comps.OfType<MonoBehaviour>().ToArray())
                 if (!b.Dead) Call(b, message, col);
-        }
+        });
 
         public static void Run(float seconds)
         {
             var end = Now + seconds;
-            do { Frame(); if (Now < end) Thread.Sleep(10); } while (Now < end && !QuitRequested);
+            do { Frame(); if (Now < end) Thread.Sleep(10); } while (Now < end);
         }
 
-        public static void Frame()
+        public static void Frame() => OnThread(FrameBody);
+
+        static void FrameBody()
         {
-            EnterThread();
             var now = Now;
             Time.deltaTime = now - Time.time;
             Time.time = now;
@@ -136,7 +141,7 @@ namespace UnityEngine
                 invokes.Remove(inv);
                 if (!inv.target.Dead) Call(inv.target, inv.method);
             }
-            Guard(() => Updated?.Invoke());
+            foreach (var d in Updated?.GetInvocationList() ?? new Delegate[0]) Guard(() => ((Action)d)());
             while (pendingDestroy.Count > 0)
             {
                 var list = pendingDestroy.ToArray();
@@ -147,11 +152,9 @@ namespace UnityEngine
             Input.down = Input.up = false;
         }
 
-        public static void Reset()
+        public static void Reset() => OnThread(() =>
         {
-            EnterThread();
             foreach (var g in sceneRoots.Concat(keepRoots).ToArray()) Guard(() => DestroyNow(g));
-            foreach (var o in resources.Values) o.destroyed = true;
             sceneRoots.Clear(); keepRoots.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear();
             pendingDestroy.Clear(); operations.Clear(); scenes.Clear(); resources.Clear(); Resources.cache.Clear();
             while (posts.TryDequeue(out _)) { }
@@ -163,13 +166,18 @@ namespace UnityEngine
             clock.Restart();
             Time.time = Time.deltaTime = 0;
             screenWidth = 1080; screenHeight = 1920;
-        }
+        });
 
         // ---- internals used by the engine classes ----
-        internal static void EnterThread()
+        // Game code runs with Context as the SynchronizationContext, so awaits come back in a frame. A caller's own context
+        // (xunit's) is put back afterwards: its awaits must not wait for frames. A thread without one keeps Context.
+        internal static void OnThread(Action body)
         {
             frameThread = Thread.CurrentThread;
-            if (SynchronizationContext.Current != Context) SynchronizationContext.SetSynchronizationContext(Context);
+            var previous = SynchronizationContext.Current;
+            if (previous != Context) SynchronizationContext.SetSynchronizationContext(Context);
+            try { body(); }
+            finally { if (previous != null && previous != Context) SynchronizationContext.SetSynchronizationContext(previous); }
         }
 
         internal static void Write(string line)

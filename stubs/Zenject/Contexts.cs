@@ -39,16 +39,15 @@ namespace Zenject
     {
         public static DiContainer Container { get; private set; }
 
-        public static void Install(ScriptableObjectInstaller installer)
+        public static void Install(ScriptableObjectInstaller installer) => Host.OnThread(() =>
         {
-            Host.EnterThread();
             Host.SceneBuilt -= OnSceneBuilt;
             Container = new DiContainer();
             installer.Container = Container;
             installer.InstallBindings();
             Container.Start();
             Host.SceneBuilt += OnSceneBuilt;
-        }
+        });
 
         static void OnSceneBuilt(IList<GameObject> roots)
         {
