@@ -61,21 +61,27 @@ public class GameHost
     static GameObject Find(string path) => Host.Find(path) ?? throw new ArgumentException("no object at " + path);
 
     // A UI button's persistent call: Method of the component Type (or the GameObject itself) on the object at PATH.
+    // A target that is not active takes no click, and a node is clicked through its own Image (raycastTarget).
     void Call(GameObject go, string typeAndMethod, string arg)
     {
         var parts = typeAndMethod.Split('.');
-        if (!go.activeInHierarchy)
+        var image = go.GetComponent<UnityEngine.UI.Image>();
+        if (parts[0] != "GameObject" && !go.activeInHierarchy || parts[0] == "NodeController" && image && !image.raycastTarget)
         {
-            output.WriteLine("(not clickable, inactive: " + go.name + ")");
+            output.WriteLine("(not clickable: " + go.name + ")");
             return;
         }
         object target = parts[0] == "GameObject" ? go : (object)go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == parts[0])
             ?? throw new ArgumentException("no " + parts[0] + " on " + go.name);
-        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
-            .First(m => m.Name == parts[1] && m.GetParameters().Length == (arg == null ? 0 : 1));
-        object[] args = arg == null ? new object[0] : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+        int count = arg == null ? 0 : 1;
+        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).First(m => m.Name == parts[1]
+            && m.GetParameters().Length >= count && m.GetParameters().Skip(count).All(p => p.HasDefaultValue)
+            && (count == 0 || Arguments.Contains(m.GetParameters()[0].ParameterType)));
+        var args = method.GetParameters().Select((p, i) => i < count ? Convert(arg, p.ParameterType) : p.DefaultValue).ToArray();
         method.Invoke(target, args);
     }
+
+    static readonly Type[] Arguments = { typeof(int), typeof(float), typeof(bool), typeof(string), typeof(Transform), typeof(GameObject) };
 
     static object Convert(string arg, Type type)
     {

@@ -5,6 +5,9 @@ public class ActivationRecorder : MonoBehaviourWithID
 {
     [Inject] private SQLHandler _sh;
 
+    //物体进入场景时（注入后）按保存的状态设置
+    void Awake() => CheckActivation();
+
     public void SetActive(bool active)
     {
         if (ID.IsUnique) _sh.SetSystemData(ID.ID, active);
