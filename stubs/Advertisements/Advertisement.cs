@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public class ShowOptions
     {
@@ -36,9 +36,8 @@ namespace UnityEngine.Advertisements
 
         public static class Banner
         {
-            public static bool isLoaded => isInitialized;
             public static void Show(string placementId) => Debug.Log("[Unity Ads] Banner.Show " + placementId + (isInitialized ? "" : " failed: not initialised"));
-            public static void Hide(bool destroy = false) => Debug.Log("[Unity Ads] Banner.Hide destroy=" + destroy);
+            public static void Hide(bool destroy) => Debug.Log("[Unity Ads] Banner.Hide destroy=" + destroy);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad }
+    public enum Ease { Linear, InQuad, OutQuad }
 
     public class Tween
     {
@@ -32,13 +32,9 @@ namespace DG.Tweening
         internal TweenCallback onComplete, onKill;
         internal bool started, completed, killed;
 
-        public bool IsActive() => !killed;
-        public bool IsComplete() => completed;
-
-        public void Kill(bool complete = false)
+        public void Kill()
         {
             if (killed) return;
-            if (complete && !completed) { Start(); apply(1); completed = true; onComplete?.Invoke(); }
             killed = true;
             DOTween.Remove(this);
             onKill?.Invoke();
@@ -80,7 +76,6 @@ namespace DG.Tweening
             {
                 case Ease.Linear: return t;
                 case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
                 default: return 1 - (1 - t) * (1 - t);
             }
         }
@@ -163,7 +158,7 @@ namespace DG.Tweening
         }
 
         // random offsets that shrink over the duration, changing vibrato times a second; ends at the start position
-        public static Tweener DOShakePosition(this Transform target, float duration, float strength = 1, int vibrato = 10)
+        public static Tweener DOShakePosition(this Transform target, float duration, float strength, int vibrato)
         {
             var from = default(Vector3);
             var random = new System.Random();

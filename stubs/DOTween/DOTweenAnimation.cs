@@ -9,7 +9,6 @@ namespace DG.Tweening
         public float delay;
         public float duration = 1;
         public Vector3 endValueV3;
-        public Ease easeType = Ease.OutQuad;
 
         bool hasStart;
         Vector3 startValue;
@@ -38,7 +37,6 @@ namespace DG.Tweening
             float from = progress;
             var time = duration * System.Math.Abs(end - from);
             tween = DOTween.Make<Tweener>(this, time, null, p => Apply(from + (end - from) * p), wait);
-            tween.ease = easeType;
         }
 
         public void DOPlayForward() => PlayTo(1, progress <= 0 ? delay : 0);

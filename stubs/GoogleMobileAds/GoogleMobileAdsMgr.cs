@@ -7,9 +7,8 @@ public class GoogleMobileAdsMgr
 {
     public class BannerView
     {
-        public bool IsShown { get; private set; }
-        public void Show() { IsShown = true; Debug.Log("[Google Ads] banner shown"); }
-        public void Hide() { IsShown = false; Debug.Log("[Google Ads] banner hidden"); }
+        public void Show() => Debug.Log("[Google Ads] banner shown");
+        public void Hide() => Debug.Log("[Google Ads] banner hidden");
     }
 
     readonly ADManager adm;

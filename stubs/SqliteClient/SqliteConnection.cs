@@ -41,8 +41,7 @@ namespace Mono.Data.SqliteClient
         public void ChangeDatabase(string databaseName) => Inner.ChangeDatabase(databaseName);
         public IDbTransaction BeginTransaction() => Inner.BeginTransaction();
         public IDbTransaction BeginTransaction(IsolationLevel il) => Inner.BeginTransaction(il);
-        public SqliteCommand CreateCommand() => new SqliteCommand(this);
-        IDbCommand IDbConnection.CreateCommand() => CreateCommand();
+        public IDbCommand CreateCommand() => new SqliteCommand(this);
         public void Dispose() => Inner.Dispose();
     }
 }

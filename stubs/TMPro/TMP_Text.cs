@@ -5,7 +5,7 @@ namespace TMPro
 {
     public abstract class TMP_Text : MonoBehaviour
     {
-        protected string m_text = string.Empty;
-        public virtual string text { get => m_text; set => m_text = value ?? string.Empty; }
+        string m_text = string.Empty;
+        public string text { get => m_text; set => m_text = value ?? string.Empty; }
     }
 }

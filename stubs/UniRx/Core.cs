@@ -7,36 +7,19 @@ using System.Reactive.Subjects;
 
 namespace UniRx
 {
-    public struct Unit : IEquatable<Unit>
+    public struct Unit
     {
         public static readonly Unit Default = new Unit();
-        public bool Equals(Unit other) => true;
-        public override bool Equals(object obj) => obj is Unit;
-        public override int GetHashCode() => 0;
-        public override string ToString() => "()";
-        public static bool operator ==(Unit a, Unit b) => true;
-        public static bool operator !=(Unit a, Unit b) => false;
     }
 
-    public sealed class CompositeDisposable : IDisposable
+    public sealed class CompositeDisposable
     {
         readonly List<IDisposable> items = new List<IDisposable>();
-        bool disposed;
-
-        public int Count => items.Count;
 
         public void Add(IDisposable item)
         {
             if (item == null) return;
-            if (disposed) { item.Dispose(); return; }
             items.Add(item);
-        }
-
-        public bool Remove(IDisposable item)
-        {
-            if (!items.Remove(item)) return false;
-            item.Dispose();
-            return true;
         }
 
         // disposes what it holds and stays usable
@@ -46,21 +29,14 @@ namespace UniRx
             items.Clear();
             foreach (var d in old) d.Dispose();
         }
-
-        public void Dispose()
-        {
-            disposed = true;
-            Clear();
-        }
     }
 
     // Emits the current value to each new subscriber, then every change of Value.
-    public class ReactiveProperty<T> : IObservable<T>, IDisposable
+    public class ReactiveProperty<T> : IObservable<T>
     {
         readonly Subject<T> changed = new Subject<T>();
         T value;
 
-        public ReactiveProperty() { }
         public ReactiveProperty(T initialValue) { value = initialValue; }
 
         public T Value
@@ -80,49 +56,31 @@ namespace UniRx
             observer.OnNext(value);
             return d;
         }
-
-        public void Dispose() => changed.OnCompleted();
-        public override string ToString() => value?.ToString() ?? "null";
     }
 
     public class BoolReactiveProperty : ReactiveProperty<bool>
     {
-        public BoolReactiveProperty() { }
         public BoolReactiveProperty(bool initialValue) : base(initialValue) { }
     }
 
-    public struct CollectionAddEvent<T>
-    {
-        public int Index { get; }
-        public T Value { get; }
-        public CollectionAddEvent(int index, T value) { Index = index; Value = value; }
-    }
-
-    public struct CollectionRemoveEvent<T>
-    {
-        public int Index { get; }
-        public T Value { get; }
-        public CollectionRemoveEvent(int index, T value) { Index = index; Value = value; }
-    }
+    public struct CollectionAddEvent<T> { }
+    public struct CollectionRemoveEvent<T> { }
 
     public class ReactiveCollection<T> : Collection<T>
     {
         readonly Subject<CollectionAddEvent<T>> added = new Subject<CollectionAddEvent<T>>();
         readonly Subject<CollectionRemoveEvent<T>> removed = new Subject<CollectionRemoveEvent<T>>();
 
-        public ReactiveCollection() { }
-
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            added.OnNext(new CollectionAddEvent<T>(index, item));
+            added.OnNext(new CollectionAddEvent<T>());
         }
 
         protected override void RemoveItem(int index)
         {
-            var item = this[index];
             base.RemoveItem(index);
-            removed.OnNext(new CollectionRemoveEvent<T>(index, item));
+            removed.OnNext(new CollectionRemoveEvent<T>());
         }
 
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => added;

@@ -24,9 +24,6 @@ namespace UniRx
         public static IObservable<Unit> FromMicroCoroutine(Func<IObserver<Unit>, IEnumerator> coroutine) =>
             FromCoroutineCore(coroutine);
 
-        public static IObservable<T> Empty<T>() => Rx.Empty<T>();
-        public static IObservable<T> Return<T>(T value) => Rx.Return(value);
-
         // Each subscription starts its own coroutine (it runs to its first yield at once). It ends with the
         // coroutine's end (OnCompleted), or earlier when the coroutine ends its observer; an exception thrown by
         // the coroutine becomes OnError; disposing the subscription stops the coroutine.
@@ -72,11 +69,7 @@ namespace UniRx
         }
 
         // Scheduler whose timers come back on the frame thread (the host's SynchronizationContext).
-        internal static IScheduler FrameScheduler()
-        {
-            var context = UnityEngine.Host.Context;
-            return context != null ? new SynchronizationContextScheduler(context) : (IScheduler)DefaultScheduler.Instance;
-        }
+        internal static IScheduler FrameScheduler() => new SynchronizationContextScheduler(UnityEngine.Host.Context);
     }
 
     public static class UniRxObservableExtensions

@@ -20,9 +20,6 @@ namespace UniRx
 
     public static class WebRequestExtensions
     {
-        public static IObservable<WebResponse> GetResponseAsObservable(this WebRequest request) =>
-            WebObservable.FromTask(_ => request.GetResponseAsync(), request.Abort);
-
         public static IObservable<HttpWebResponse> GetResponseAsObservable(this HttpWebRequest request) =>
             WebObservable.FromTask(async _ => (HttpWebResponse)await request.GetResponseAsync(), request.Abort);
     }

@@ -20,13 +20,7 @@ namespace UnityEngine
             if (ReferenceEquals(original, null) || original.Dead)
                 throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject src = original as GameObject ?? (original as Component)?.go;
-            if (src == null)
-            {
-                var copy = original.ShallowCopy();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject src = original as GameObject ?? ((Component)original).go;
             var pairs = new List<(Component, Component)>();
             var root = CopyTree(src, map, pairs);
             root.name = src.name + "(Clone)";

@@ -57,11 +57,7 @@ namespace UnityEngine
         public float alpha = 1;
     }
 
-    public class Sprite : Object
-    {
-        public Sprite() { }
-        public Sprite(string name) { this.name = name; }
-    }
+    public class Sprite : Object { }
 
     public class TextAsset : Object
     {

@@ -358,7 +358,7 @@ namespace UnityEngine
         static void DeliverPointer(GameObject go, bool down)
         {
             if (!go || !go.activeInHierarchy) return;
-            var data = new EventSystems.PointerEventData { position = Input.mousePosition, pointerPress = go };
+            var data = new EventSystems.PointerEventData();
             for (var t = go.transform; t is not null; t = t._parent)
             {
                 var handlers = t.go.comps.Where(c => c is Behaviour b && b.live &&

@@ -25,10 +25,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !Alive(this);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().FullName + ")";
-        internal Object ShallowCopy() => (Object)MemberwiseClone();
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent);
         public static void Destroy(Object obj) => Host.DestroyLater(obj);
         public static void DontDestroyOnLoad(Object target) => Host.KeepOnLoad(target);
@@ -51,9 +48,7 @@ namespace UnityEngine
         [NonSerialized] internal bool active = true, destroying;
         [NonSerialized] internal RootKind kind = RootKind.Asset;   // meaningful for roots only
         public Transform transform { get; }
-        public GameObject gameObject => this;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool inScene)
         {
@@ -92,9 +87,7 @@ namespace UnityEngine
             foreach (var c in comps) if (!c.destroyed && c is T t) return t;
             return default;
         }
-        public Component GetComponent(Type type) => comps.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => comps.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
@@ -122,10 +115,7 @@ namespace UnityEngine
         internal override bool Dead => destroyed || go is null || go.destroyed;
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
@@ -137,7 +127,6 @@ namespace UnityEngine
             get => m_Enabled;
             set { if (m_Enabled == value) return; m_Enabled = value; Host.Sync(this); }
         }
-        public bool isActiveAndEnabled => live;
     }
 
     public class MonoBehaviour : Behaviour
@@ -166,7 +155,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public Transform Find(string path) => Host.FindUnder(this, path, false);
-        public int GetSiblingIndex() => _parent is null ? 0 : _parent.children.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (_parent is null) return;

@@ -30,7 +30,7 @@ namespace UnityEngine
         public static int height => Host.screenHeight;
     }
 
-    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -51,7 +51,6 @@ namespace UnityEngine
         static string Text(object message) => message == null ? "Null" : message.ToString();
         public static void Log(object message) => Host.Write(Text(message));
         public static void LogError(object message) => Host.Write("Error: " + Text(message));
-        public static void LogException(Exception exception) => Host.LogException(exception);
     }
 
     public static class PlayerPrefs
@@ -62,7 +61,7 @@ namespace UnityEngine
             ? JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(FilePath)) ?? new Dictionary<string, int>()
             : new Dictionary<string, int>();
 
-        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) ? v : defaultValue;
+        public static int GetInt(string key) => Data.TryGetValue(key, out var v) ? v : 0;
         public static void SetInt(string key, int value)
         {
             Data[key] = value;
@@ -86,8 +85,6 @@ namespace UnityEngine
             if (Host.resources.TryGetValue(path, out var asset) || cache.TryGetValue(path, out asset))
                 return type.IsInstanceOfType(asset) ? asset : null;
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (!File.Exists(file + ".txt") && !File.Exists(file + ".json"))   // the build may keep the Assets/ prefix
-                file = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", path);
             var name = Path.GetFileName(path);
             Object result = null;
             if (File.Exists(file + ".txt") && type.IsAssignableFrom(typeof(TextAsset)))
@@ -148,15 +145,13 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly Stack<System.Collections.IEnumerator> stack = new Stack<System.Collections.IEnumerator>();
         internal MonoBehaviour owner;
@@ -166,7 +161,7 @@ namespace UnityEngine
         internal int lastFrame;
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         internal int sceneIndex;
         public float progress { get; private set; }

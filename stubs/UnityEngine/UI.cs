@@ -34,15 +34,11 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData
-    {
-        public Vector2 position;
-        public GameObject pointerPress;
-    }
+    public class PointerEventData { }
     public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerEnterHandler { void OnPointerEnter(PointerEventData eventData); }
-    public interface IPointerExitHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IPointerEnterHandler { }
+    public interface IPointerExitHandler { }
 }
 
 namespace UnityEngine.Events
@@ -54,8 +50,6 @@ namespace UnityEngine.Events
     {
         [SerializeField] List<UnityAction> calls = new List<UnityAction>();   // copied by Instantiate, targets remapped
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void RemoveAllListeners() => calls.Clear();
         public void Invoke()
         {
             foreach (var c in calls.ToArray()) c();

@@ -9,11 +9,8 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Constructor)]
-    public class InjectAttribute : Attribute
-    {
-        public bool Optional { get; set; }
-    }
+    [AttributeUsage(AttributeTargets.Field)]
+    public class InjectAttribute : Attribute { }
 
     public interface IInitializable
     {
@@ -116,10 +113,9 @@ namespace Zenject
             for (var t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    var attr = f.GetCustomAttribute<InjectAttribute>();
-                    if (attr == null) continue;
+                    if (!f.IsDefined(typeof(InjectAttribute))) continue;
                     if (TryResolve(f.FieldType, out var v)) f.SetValue(target, v);
-                    else if (!attr.Optional)
+                    else
                         throw new ZenjectException("Unable to resolve '" + f.FieldType.FullName + "' while injecting field '" + f.Name + "' of '" + target.GetType().FullName + "'.");
                 }
         }
@@ -127,12 +123,8 @@ namespace Zenject
         internal object Construct(Type type, object[] args)
         {
             var ctors = type.GetConstructors();
-            var ctor = ctors.FirstOrDefault(c => c.IsDefined(typeof(InjectAttribute))) ?? ctors.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
-            if (ctor == null)
-            {
-                if (type.IsValueType) return Activator.CreateInstance(type);
-                throw new ZenjectException("No public constructor for '" + type.FullName + "'.");
-            }
+            var ctor = ctors.OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            if (ctor == null) throw new ZenjectException("No public constructor for '" + type.FullName + "'.");
             var ps = ctor.GetParameters();
             var used = new bool[args.Length];
             var values = new object[ps.Length];
