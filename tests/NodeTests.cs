@@ -178,7 +178,8 @@ public class NodeTests
         {
             var go = Go(name);
             go.SetActive(false);
-            On<ActivationRecorder>(go).ID = new IDRecorder { ID = name, SaveSlotID = 1 };
+            go.AddComponent<ActivationRecorder>().ID = new IDRecorder { ID = name, SaveSlotID = 1 };
+            run.Container.Inject(go);
             return go;
         }
         GameObject fence = Recorded("栅栏"), unsaved = Recorded("木箱");
@@ -197,31 +198,42 @@ public class NodeTests
         Assert.True(fence.activeSelf);
     }
 
-    // Level 1 holds a box with an ActivationRecorder and a node that hides it.
-    static void BoxInLevel1() => Host.BuildAssets(() =>
+    // Level 1 holds a chest that it shows (ID in system data), a door that it hides (ID in slot 1), and a node that swaps them.
+    static void RecordedInLevel1() => Host.BuildAssets(() =>
     {
         var level = Resources.Load<GameObject>("Levels/Level1").transform;
-        var box = new GameObject("宝箱");
-        box.transform.SetParent(level);
-        box.AddComponent<ActivationRecorder>().ID = new IDRecorder { ID = "宝箱", IsUnique = true };
+        GameObject Recorded(string name, bool unique)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(level);
+            go.AddComponent<ActivationRecorder>().ID = new IDRecorder { ID = name, IsUnique = unique, SaveSlotID = 1 };
+            return go;
+        }
+        var (chest, door) = (Recorded("宝箱", true), Recorded("暗门", false));
+        door.SetActive(false);
         var node = new GameObject("打开");
         node.transform.SetParent(level);
         node.AddComponent<NodeController>();
-        node.AddComponent<ActivationAction>().DeactivateGos.Add(box);
+        var act = node.AddComponent<ActivationAction>();
+        act.DeactivateGos.Add(chest);
+        act.ActivateGos.Add(door);
     });
 
     [Fact]
     public void ARecordedObjectKeepsItsStateAfterARestartUntilClearAllSQLData()
     {
-        const string box = GameRun.Level + "/宝箱";
-        BoxInLevel1();
+        const string chest = GameRun.Level + "/宝箱", door = GameRun.Level + "/暗门";
+        RecordedInLevel1();
         Run(run.Level1().Find(GameRun.Level + "/打开"));
-        Assert.False(run.Find(box).activeSelf);
         run = new GameRun(run.DataPath);
-        BoxInLevel1();
-        Assert.False(run.Level1().Find(box).activeSelf);
-        Run(On<ClearAllSQLData>(Node("清除")).gameObject);
-        Assert.True(run.Level1().Find(box).activeSelf);
+        RecordedInLevel1();
+        Assert.True(!run.Level1().Find(chest).activeSelf && run.Find(door).activeSelf);
+        var clear = On<ClearLevelSQLData>(Node("清除"));
+        clear.SaveSlotId = 1;
+        Run(clear.gameObject);
+        Assert.False(run.Find(door).activeSelf || run.Find(chest).activeSelf);   // at once, in the open level
+        Run(On<ClearAllSQLData>(Node("全清")).gameObject);
+        Assert.True(run.Find(chest).activeSelf);
     }
 
     [Fact]

@@ -157,22 +157,21 @@ public class ServiceTests
     public void AdLogicOfTheSavedLocationIsTakenElseNetworkFailureOffersRetry()
     {
         var run = new GameRun();
-        LocationAds(run);
+        WebServices.Countries["127.0.0.1"] = ("China", "CN");
+        WebServices.Stop();   // the proxy points at it, and nothing answers
+        var adm = LocationAds(run);
         run.Lines("wait 1");
         Assert.Equal(Failed, TwoChoice(run));
+        WebServices.Start();
         run.Lines(Choice + "B", "wait 1");   // 重试
-        Assert.Equal(2, Count(run, "GettingIP"));
-        Assert.Equal(Failed, TwoChoice(run));
-        run.Lines(Choice + "A", "wait 0.1");
-        Assert.True(Host.QuitRequested);
-
-        var sh = run.Container.Resolve<SQLHandler>();
-        On(() => sh.SetSystemData(sh.SystemTitles.ADLocationCodeTitle, "CN"));
-        var adm = LocationAds(run);
-        run.Lines("wait 0.2");
+        WebServices.Stop();
         On(adm.ShowBanner);
-        Assert.Equal(2, Count(run, "GettingIP"));
-        Assert.True(run.Logged("判断地区：CN") && run.Logged("[Pangle] banner shown"));
+        var sh = run.Container.Resolve<SQLHandler>();
+        Assert.Equal("CN", sh.GetSystemData(sh.SystemTitles.ADLocationCodeTitle, ""));
+        Assert.True(run.Logged("[Pangle] banner shown"));
+        LocationAds(run);   // the saved code is taken without asking
+        run.Lines("wait 0.2");
+        Assert.True(Count(run, "GettingIP") == 2 && Count(run, "判断地区：CN") == 2);
     }
 
     [Fact]
@@ -249,12 +248,26 @@ public class ServiceTests
 
         var time = new TimeHandler();
         run.Container.Inject(time);
-        On(time.Initialize);   // no internet here
-        run.Lines("wait 1.5");
+        bool Now(int from) => run.Log.Skip(from).Any(l => DateTime.TryParse(l, out var t) && Math.Abs((DateTime.Now - t).TotalSeconds) < 5);   // the present time logged
+        WebServices.Stop();
+        On(time.Initialize);   // neither service answers
+        run.Lines("wait 1");
         Assert.True(run.Logged("GettingTime") && run.Logged("Use Backup Method To Get Time"));
         Assert.Equal(Failed, TwoChoice(run));
-        run.Lines(Choice + "B", "wait 1.5");
-        Assert.Equal(2, Count(run, "Use Backup Method To Get Time"));
+        WebServices.Start();
+        WebServices.Unreachable.Add("www.microsoft.com");
+        int from = run.Log.Count;
+        run.Lines(Choice + "B", "wait 2");   // 重试: the fallback answers
+        Assert.True(Count(run, "Use Backup Method To Get Time") == 2 && Now(from));
+        WebServices.Unreachable.Clear();
+        from = run.Log.Count;
+        On(time.Initialize);
+        run.Lines("wait 2");   // the Date header answers
+        WebServices.Stop();
+        Assert.True(Count(run, "Use Backup Method To Get Time") == 2 && Now(from));
+        On(time.Initialize);
+        run.Lines("wait 1", Choice + "A", "wait 0.1");   // 退出
+        Assert.True(Host.QuitRequested);
     }
 
     [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Zenject (Extenject): DiContainer with bindings, constructor and [Inject] field injection,
+// Stand-in for Zenject (Extenject): DiContainer with bindings, constructor, [Inject] field and method injection,
 // AsSingle/WithArguments/NonLazy/FromComponentInHierarchy, IInitializable, InstantiatePrefab.
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Zenject
 {
-    [AttributeUsage(AttributeTargets.Field)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Method)]
     public class InjectAttribute : Attribute { }
 
     public interface IInitializable
@@ -118,6 +118,9 @@ namespace Zenject
                     else
                         throw new ZenjectException("Unable to resolve '" + f.FieldType.FullName + "' while injecting field '" + f.Name + "' of '" + target.GetType().FullName + "'.");
                 }
+            // then the [Inject] methods (without parameters)
+            foreach (var m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (m.IsDefined(typeof(InjectAttribute))) m.Invoke(target, null);
         }
 
         internal object Construct(Type type, object[] args)
