@@ -29,7 +29,6 @@ public static class WebServices
 
     public static void Start()
     {
-        if (listener != null) return;
         listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         _ = Serve(listener);
