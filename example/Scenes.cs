@@ -342,7 +342,7 @@ public static class Scenes
         var river = Target(views[2], "河", 3, WinNode(root, 2, 3));
         river.checkPage = true;
         river.usePageIndex = 2;
-        var jump = Node("跳河", views[2]).AddComponent<CQDie>();
+        var jump = Node("跳河", views[2]).AddComponent<CQDieOrYes>();
         jump.sp = endings[1];
         jump.tujianIndex = 2;
     }

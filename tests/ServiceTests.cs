@@ -234,7 +234,7 @@ public class ServiceTests
         var (ios, text) = (run.Add<CheckIsIos>("UICanvas"), run.Add<Text>("UICanvas", "Text"));
         On(() => text.gameObject.AddComponent<TextSetHHHHH>());
         run.Lines("wait 0.1");
-        Assert.True(!ios.gameObject.activeSelf && text.font.name == "Arial" && text.fontSize == 50);
+        Assert.True(!ios.gameObject.activeSelf && text.font == Resources.GetBuiltinResource<Font>("Arial.ttf") && text.fontSize == 50);
     }
 
     [Fact]
@@ -279,6 +279,7 @@ public class ServiceTests
         void Run(string name, ET type = ET.AddToQueue) => ch.ExecuteCommand((done[name] = new()).DoOnSubscribe(() => started.Add(name)), type);
         string Started() => string.Join(" ", started);
         Run("a"); Run("b"); Run("c", ET.AddToQueueAsFirst); Run("x", ET.DontExecuteWhenActionExist); Run("f", ET.FreeAction);
+        ch.Suspend(); ch.Resume();   // the running front is not started again
         Assert.Equal("a f", Started());
         done["a"].OnCompleted();
         Run("d", ET.CancelCurrentAndAddToQueueAsFirst);
@@ -301,6 +302,9 @@ public class ServiceTests
         sh = Sh(run = new GameRun(run.DataPath));
         Assert.True(sh.GetSystemData("关卡", 0) == 7 && sh.GetTempData("门", false, 0) && sh.GetTempData("河", "", 1) == "钓鱼");
         Assert.Equal(new List<int> { 0, 1 }, sh.GetSystemData(sh.SystemTitles.ExistTempDataSlotsTitle, new List<int>()));
+        var cols = new[] { "ID", "VALUE" }.Select(c => new SQLExecuteHandler.ColData { ColName = c }).ToList();
+        var ids = run.Container.Resolve<SQLExecuteHandler>().GetAllData("SystemData", cols).ToList().Select(r => r[0].Value).ToList();
+        Assert.True(ids.Count > 1 && ids.Distinct().Count() == ids.Count);   // every collected row keeps its own values
         On(() => sh.DeleteTempData(0));
         sh = Sh(run = new GameRun(run.DataPath));
         Assert.True(!sh.GetTempData("门", false, 0) && sh.GetTempData("河", "", 1) == "钓鱼");

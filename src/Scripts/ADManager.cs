@@ -509,7 +509,7 @@ public class ADManager : IInitializable
 
         request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
 
-        _ch.ExecuteCommand(request.GetResponseAsObservable().Do(a =>
+        _ch.ExecuteCommand(request.GetResponseAsObservable().ObserveOnMainThread().Do(a =>
         {
             var reader = new StreamReader(a.GetResponseStream());
             IP = reader.ReadToEnd();
@@ -543,7 +543,7 @@ public class ADManager : IInitializable
         request.Method = "GET";
         request.CachePolicy = new RequestCachePolicy(RequestCacheLevel.NoCacheNoStore);
 
-        _ch.ExecuteCommand(request.GetResponseAsObservable().Do(a =>
+        _ch.ExecuteCommand(request.GetResponseAsObservable().ObserveOnMainThread().Do(a =>
         {
             var reader = new StreamReader(a.GetResponseStream());
             var result = reader.ReadToEnd();

@@ -107,6 +107,9 @@ namespace UniRx
         public static IObservable<T> Timeout<T>(this IObservable<T> source, TimeSpan dueTime) =>
             Rx.Defer(() => Rx.Timeout(source, dueTime, Observable.FrameScheduler()));
 
+        // delivers on the frame thread
+        public static IObservable<T> ObserveOnMainThread<T>(this IObservable<T> source) => Rx.ObserveOn(source, UnityEngine.Host.Context);
+
         public static IObservable<Unit> AsUnitObservable<T>(this IObservable<T> source) => Rx.Select(source, _ => Unit.Default);
 
         public static IObservable<T> AsObservable<T>(this IObservable<T> source) => Rx.AsObservable(source);

@@ -101,6 +101,14 @@ namespace UnityEngine
             return result;
         }
 
+        // the engine's built-in assets (Arial.ttf): one shared object per path, named after its file
+        public static T GetBuiltinResource<T>(string path) where T : Object
+        {
+            if (!cache.TryGetValue("builtin:" + path, out var asset))
+                cache["builtin:" + path] = asset = (Object)Activator.CreateInstance(typeof(T), Path.GetFileNameWithoutExtension(path));
+            return asset as T;
+        }
+
         public static T[] LoadAll<T>(string path) where T : Object
         {
             var folder = path.TrimEnd('/');

@@ -5,7 +5,7 @@ public class TextSetHHHHH : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 
-        GetComponent<Text>().font = new Font("Arial");
+        GetComponent<Text>().font = Resources.GetBuiltinResource<Font>("Arial.ttf");
         GetComponent<Text>().fontSize = 50;
 
     }

@@ -79,10 +79,10 @@ public class CQBagHeCheng : MonoBehaviour
                                 bool isok = false;
                                 if (BagCon.instance.hecheng1.Length == 3)
                                 {
-                                    if (hc1.Contains(BagCon.instance.hcItem))
+                                    if (hc1.GetRange(0, 2).Contains(BagCon.instance.hcItem))
                                     {
                                         hc1.Remove(BagCon.instance.hcItem);
-                                        if (hc1.Contains(BagCon.instance.selectItem))
+                                        if (hc1[0] == BagCon.instance.selectItem)
                                         {
                                             BagCon.instance.items.Remove(BagCon.instance.selectItem);
                                             StartCoroutine(ZeroHCItem());
@@ -111,10 +111,10 @@ public class CQBagHeCheng : MonoBehaviour
                                 {
                                     if (!isok)
                                     {
-                                        if (hc2.Contains(BagCon.instance.hcItem))
+                                        if (hc2.GetRange(0, 2).Contains(BagCon.instance.hcItem))
                                         {
                                             hc2.Remove(BagCon.instance.hcItem);
-                                            if (hc2.Contains(BagCon.instance.selectItem))
+                                            if (hc2[0] == BagCon.instance.selectItem)
                                             {
                                                 BagCon.instance.items.Remove(BagCon.instance.selectItem);
                                                 StartCoroutine(ZeroHCItem());
@@ -140,10 +140,10 @@ public class CQBagHeCheng : MonoBehaviour
                                 {
                                     if (!isok)
                                     {
-                                        if (hc3.Contains(BagCon.instance.hcItem))
+                                        if (hc3.GetRange(0, 2).Contains(BagCon.instance.hcItem))
                                         {
                                             hc3.Remove(BagCon.instance.hcItem);
-                                            if (hc3.Contains(BagCon.instance.selectItem))
+                                            if (hc3[0] == BagCon.instance.selectItem)
                                             {
                                                 BagCon.instance.items.Remove(BagCon.instance.selectItem);
                                                 StartCoroutine(ZeroHCItem());

@@ -2,7 +2,7 @@ using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
 
-public class CQDie : NodeCompleteAction
+public class CQDieOrYes : NodeCompleteAction
 {
     [Inject]
     SQLHandler _ch;

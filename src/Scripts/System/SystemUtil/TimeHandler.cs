@@ -22,10 +22,12 @@ public class TimeHandler : IInitializable
         _ch.ExecuteCommand(
         request
         .GetResponseAsObservable()
+        .ObserveOnMainThread()
         .Do(a =>
         {
             GameStartTime = DateTime.ParseExact(a.Headers["date"], "ddd, dd MMM yyyy HH:mm:ss 'GMT'", System.Globalization.CultureInfo.InvariantCulture.DateTimeFormat,System.Globalization.DateTimeStyles.AssumeUniversal);
             Debug.Log(GameStartTime.ToLongTimeString());
+            a.Close();
         })
         .Timeout(System.TimeSpan.FromSeconds(10))
         .DoOnSubscribe(() => Debug.Log("GettingTime"))

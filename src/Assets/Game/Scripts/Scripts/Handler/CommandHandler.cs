@@ -11,16 +11,17 @@ public class CommandHandler
         cd = new CompositeDisposable();
 
         ActionQueue.ObserveAdd().Where(_ => suspend.Value == false && ActionQueue.Count == 1)
-            .Subscribe(_ => ActionQueue[0].Subscribe().AddTo(cd));
+            .Subscribe(_ => (running = ActionQueue[0]).Subscribe().AddTo(cd));
         ActionQueue.ObserveRemove().Where(_ => suspend.Value == false && ActionQueue.Count > 0)
-            .Subscribe(_ => ActionQueue[0].Subscribe().AddTo(cd));
-        suspend.Where(a => a == false && ActionQueue.Count > 0)
-            .Subscribe(_ => ActionQueue[0].Subscribe().AddTo(cd));
+            .Subscribe(_ => (running = ActionQueue[0]).Subscribe().AddTo(cd));
+        suspend.Where(a => a == false && ActionQueue.Count > 0 && ActionQueue[0] != running)
+            .Subscribe(_ => (running = ActionQueue[0]).Subscribe().AddTo(cd));
     }
 
     private ReactiveCollection<IObservable<Unit>> ActionQueue;
     private CompositeDisposable cd;
     private BoolReactiveProperty suspend;
+    private IObservable<Unit> running;
 
     public enum ExecuteType
     {

@@ -187,11 +187,13 @@ public class SQLExecuteHandler
         {
             var colData = ColDatas.ElementAt(index);
             var outputValue = _reader.GetString(index);
+            _reader.Close();
             colData.Value = outputValue;
             return colData;
         }
         else
         {
+            _reader.Close();
             Debug.Log("GetData Error: Can't find data.");
             return null;
         }
@@ -208,14 +210,20 @@ public class SQLExecuteHandler
         var temp = ColDatas.ToList();
         _command.CommandText = "SELECT * FROM " + SQL_TABLE_NAME;
         _reader = _command.ExecuteReader();
-        while (_reader.Read())
+        try
         {
-            for (var i = 0; i < temp.Count; i++)
+            while (_reader.Read())
             {
-                temp[i].Value = _reader.GetString(i);
+                for (var i = 0; i < temp.Count; i++)
+                {
+                    temp[i].Value = _reader.GetString(i);
+                }
+                yield return temp.Select(n => new ColData { ColName = n.ColName, Value = n.Value, IsUnique = n.IsUnique }).ToList();
             }
-            yield return temp;
         }
-        _reader.Close();
+        finally
+        {
+            _reader.Close();
+        }
     }
 }

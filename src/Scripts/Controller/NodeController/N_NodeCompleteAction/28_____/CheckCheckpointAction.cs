@@ -9,7 +9,7 @@ public class CheckCheckpointAction : NodeCompleteAction
     {
         for (int i = 0; i < checkpoint.Length; i++)
         {
-            if (Uncheck) checkpoint[i].UnCheck(Key);
+            if (Uncheck) checkpoint[i]?.UnCheck(Key);
             else checkpoint[i]?.Check(Key);
         }
         FinishActing = true;

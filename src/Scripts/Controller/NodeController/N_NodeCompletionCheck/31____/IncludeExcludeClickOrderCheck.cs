@@ -12,9 +12,9 @@ public class IncludeExcludeClickOrderCheck : MonoBehaviour, INodeCompletionCheck
     {
         var includes = IncludeGos.Select(n => n.name);
         var excludes = ExcludeGos.Select(n => n.name);
-        return !NeedIncludeAll &&
+        return !NeedIncludeAll ?
             clickOrderCheck.CurrentOrder.All(n => includes.Contains(n) && !excludes.Contains(n))
-            || excludes.All(n => !clickOrderCheck.CurrentOrder.Contains(n)) &&
+            : excludes.All(n => !clickOrderCheck.CurrentOrder.Contains(n)) &&
             includes.All(n => clickOrderCheck.CurrentOrder.Contains(n));
     }
 
