@@ -232,7 +232,7 @@ public class ServiceTests
         Assert.Equal(new Vector3(120, 340, 0), run.Find("UICanvas/Clicks/点击(Clone)").transform.position);
 
         var (ios, text) = (run.Add<CheckIsIos>("UICanvas"), run.Add<Text>("UICanvas", "Text"));
-        On(() => text.gameObject.AddComponent<TextSetHHHHH>());
+        On(() => text.gameObject.AddComponent<TextSet>());
         run.Lines("wait 0.1");
         Assert.True(!ios.gameObject.activeSelf && text.font == Resources.GetBuiltinResource<Font>("Arial.ttf") && text.fontSize == 50);
     }

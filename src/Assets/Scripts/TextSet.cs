@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-public class TextSetHHHHH : MonoBehaviour {
+public class TextSet : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
