@@ -10,7 +10,7 @@ using Zenject;
 
 public class CQWin : NodeCompleteAction
 {
-    [Inject] private SQLHandler _ch;
+    [Inject] private SQLHandler _sh;
 
     [Inject] private GameSceneManager gsm;
 

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public class CQDieOrYes : NodeCompleteAction
 {
     [Inject]
-    SQLHandler _ch;
+    SQLHandler _sh;
 
     [Inject]
     GameSceneManager gsm;

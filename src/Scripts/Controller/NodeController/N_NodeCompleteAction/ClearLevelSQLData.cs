@@ -2,7 +2,7 @@ using Zenject;
 
 public class ClearLevelSQLData : NodeCompleteAction
 {
-    [Inject] private SQLHandler _ch;
+    [Inject] private SQLHandler _sh;
     [Inject] private GameSceneManager _gsm;
     public bool ClearAll;
     public int SaveSlotId;
@@ -10,8 +10,8 @@ public class ClearLevelSQLData : NodeCompleteAction
     public override void OnComplete()
     {
         if (ClearAll)
-            _ch.DeleteAllTempData();
-        else _ch.DeleteTempData(SaveSlotId);
+            _sh.DeleteAllTempData();
+        else _sh.DeleteTempData(SaveSlotId);
         _gsm.ReSetActivation();
         FinishActing = true;
     }
