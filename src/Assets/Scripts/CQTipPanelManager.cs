@@ -20,7 +20,7 @@ public class CQTipPanelManager : MonoBehaviour
         
     }
 
-    public void U()
+    public void Refresh()
     {
         OnEnable();
     }

@@ -18,7 +18,7 @@ public class CQWinOrDiePanel : MonoBehaviour
 
     public void DieLookAd()
     {
-        cqpm.U();
+        cqpm.Refresh();
         if (adm.IsRewardVideoReady)
         {
             adm.ShowRewardVideo(() => {

@@ -4,7 +4,7 @@ public class CQPlayAudioClip:NodeCompleteAction
 {
     public AudioClip ac;
 
-    AudioSource a;
+    AudioSource audioSource;
 
     void Awake()
     {

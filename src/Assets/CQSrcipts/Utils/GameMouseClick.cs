@@ -9,8 +9,8 @@ public class GameMouseClick : MonoBehaviour
     {
         if (Input.GetMouseButtonUp(0))
         {
-            Vector3 ccc = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            Instantiate(clickgo, transform).transform.position = new Vector3(ccc.x, ccc.y, transform.position.z);
+            Vector3 worldPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Instantiate(clickgo, transform).transform.position = new Vector3(worldPos.x, worldPos.y, transform.position.z);
         }
     }
 }

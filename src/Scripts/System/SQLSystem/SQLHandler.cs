@@ -72,22 +72,22 @@ public class SQLHandler : IInitializable
 
     public void SetSystemData<T>(string ID, T value)
     {
-        var serializeA = JsonConvert.SerializeObject(value);
+        var serializedValue = JsonConvert.SerializeObject(value);
         if (SystemDataDic.ContainsKey(ID))
         {
-            if (SystemDataDic[ID] == serializeA)
+            if (SystemDataDic[ID] == serializedValue)
             {
                 return;
             }
-            SystemDataDic[ID] = serializeA;
+            SystemDataDic[ID] = serializedValue;
         }
         else
         {
-            SystemDataDic.Add(ID, serializeA);
+            SystemDataDic.Add(ID, serializedValue);
         }
 
         colDataList[0].Value = ID;
-        colDataList[1].Value = serializeA;
+        colDataList[1].Value = serializedValue;
         _executeHandler.AddOrReplaceData(_settings.SystemDataTableName, colDataList);
     }
 
@@ -105,7 +105,7 @@ public class SQLHandler : IInitializable
 
     public void SetTempData<T>(string ID, T value, int slotID = 0)
     {
-        var serializeA = JsonConvert.SerializeObject(value);
+        var serializedValue = JsonConvert.SerializeObject(value);
         if (!TempDataDic.ContainsKey(slotID))
         {
             _executeHandler.CreateTable(_settings.TempDataTableTitle + "_" + slotID, colDataList);
@@ -115,19 +115,19 @@ public class SQLHandler : IInitializable
 
         if (TempDataDic[slotID].ContainsKey(ID))
         {
-            if (TempDataDic[slotID][ID] == serializeA)
+            if (TempDataDic[slotID][ID] == serializedValue)
             {
                 return;
             }
-            TempDataDic[slotID][ID] = serializeA;
+            TempDataDic[slotID][ID] = serializedValue;
         }
         else
         {
-            TempDataDic[slotID].Add(ID, serializeA);
+            TempDataDic[slotID].Add(ID, serializedValue);
         }
 
         colDataList[0].Value = ID;
-        colDataList[1].Value = serializeA;
+        colDataList[1].Value = serializedValue;
         _executeHandler.AddOrReplaceData(_settings.TempDataTableTitle + "_" + slotID, colDataList);
     }
 

@@ -32,14 +32,14 @@ public class MessageManager : IInitializable
     IImageMessageHandler CurrentImageMessageHandler;
     public void Initialize()
     {
-        MessageBroker.Default.Receive<TwoChoiceMessage>().Subscribe(_ => 
+        MessageBroker.Default.Receive<TwoChoiceMessage>().Subscribe(message => 
         {
-            _ch.ExecuteCommand(Observable.FromCoroutine<TwoChoiceMessage>(n => ShowTwoChoiceMessage(n, _)).AsUnitObservable(),_.ExecuteType);
+            _ch.ExecuteCommand(Observable.FromCoroutine<TwoChoiceMessage>(observer => ShowTwoChoiceMessage(observer, message)).AsUnitObservable(),message.ExecuteType);
         });
 
-        MessageBroker.Default.Receive<ImageMessage>().Subscribe(_ =>
+        MessageBroker.Default.Receive<ImageMessage>().Subscribe(message =>
         {
-            _ch.ExecuteCommand(Observable.FromCoroutine<ImageMessage>(n => ShowImageMessage(n, _)).AsUnitObservable(), _.ExecuteType);
+            _ch.ExecuteCommand(Observable.FromCoroutine<ImageMessage>(observer => ShowImageMessage(observer, message)).AsUnitObservable(), message.ExecuteType);
         });
     }
 

@@ -13,7 +13,7 @@ public class YwqzGame : MonoBehaviour
     public GameObject g3;
     public GameObject g4;
     public GameObject g5;
-    private GameObject t;
+    private GameObject timer;
     public GameObject nextgo;
     public bool iscan = true;
 
@@ -21,12 +21,12 @@ public class YwqzGame : MonoBehaviour
     void Start()
     {
         UpdateSliderShow();
-        t = new GameObject("t");
+        timer = new GameObject("t");
     }
 
     private void OnDestroy()
     {
-        Destroy(t);
+        Destroy(timer);
     }
 
     private bool isgw = false;
@@ -103,7 +103,7 @@ public class YwqzGame : MonoBehaviour
     {
         g1.SetActive(false);
         g2.SetActive(true);
-        t.transform.DOLocalMoveX(1, 0.5f).OnComplete(() =>
+        timer.transform.DOLocalMoveX(1, 0.5f).OnComplete(() =>
             {
                 g2.SetActive(false);
                 g1.SetActive(true);
@@ -115,7 +115,7 @@ public class YwqzGame : MonoBehaviour
         g1.SetActive(false);
         g4.SetActive(false);
         g2.SetActive(true);
-        t.transform.DOLocalMoveX(1, 0.5f).OnComplete(() =>
+        timer.transform.DOLocalMoveX(1, 0.5f).OnComplete(() =>
         {
             g2.SetActive(false);
             g4.SetActive(true);
