@@ -552,7 +552,7 @@ public class ADManager : IInitializable
             xml.XmlResolver = null;
             xml.LoadXml(result);
             XmlNodeList nodes = xml.GetElementsByTagName("query");
-            locationCode = nodes.Item(0).ChildNodes[2].InnerText.ToString();
+            locationCode = nodes.Item(0).ChildNodes[2].InnerText;
             Debug.Log(locationCode);
             _sh.SetSystemData<string>(_sh.SystemTitles.ADLocationCodeTitle, locationCode);
             Init();

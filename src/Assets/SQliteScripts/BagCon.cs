@@ -202,9 +202,9 @@ public class BagCon : MonoBehaviour
         i3.transform.SetSiblingIndex(3);
         GameObject i4 = Instantiate(Resources.Load<GameObject>("NewBag/i4"), bagRoot);
         i4.transform.SetSiblingIndex(4);
-        GameObject createItem = Instantiate(Resources.Load<GameObject>("NewBag/CreatItem"), bagRoot);
+        Instantiate(Resources.Load<GameObject>("NewBag/CreatItem"), bagRoot);
 
-        GameObject hcitem = Instantiate(Resources.Load<GameObject>("NewBag/ITEM1"), bagRoot);
+        Instantiate(Resources.Load<GameObject>("NewBag/ITEM1"), bagRoot);
 
 
         GameObject iright = Instantiate(Resources.Load<GameObject>("NewBag/道具栏右"), bagRoot.parent);
