@@ -7,7 +7,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 8 (the node framework) and job 15 (puzzle actions): nodes put on the level as a level holds them, run by their call.
+// The node framework and the puzzle actions: nodes put on the level as a level holds them, run by their call.
 public class NodeTests
 {
     GameRun run = new GameRun().Level1();

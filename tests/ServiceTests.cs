@@ -11,7 +11,7 @@ using ET = CommandHandler.ExecuteType;
 using AT = ADLogicInfo.ADType;
 using Host = UnityEngine.Host;
 
-// Issue 12's jobs 11-14, 16, 18, 19; the rules of CommandHandler, SQLHandler and ADManager.
+// Tips, sound, ads, the purchase, messages, small views, language and time; the rules of CommandHandler, SQLHandler and ADManager.
 public class ServiceTests
 {
     static void On(Action a) => Host.Invoke(a);
