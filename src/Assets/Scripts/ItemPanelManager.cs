@@ -85,8 +85,8 @@ public class ItemPanelManager : MonoBehaviour
     {
         SoundController.instance.PlaySoundEffect(SoundController.instance.acs[0], false);
         int index = int.Parse(tr.name);
-        showRoot.GetChild(0).GetChild(0).GetComponent<Image>().sprite= sprites[int.Parse(tr.name)];
-        showRoot.GetChild(0).GetChild(1).GetComponent<Text>().text= miaoshuList[int.Parse(tr.name)].Split('\t')[1];
+        showRoot.GetChild(0).GetChild(0).GetComponent<Image>().sprite= sprites[index];
+        showRoot.GetChild(0).GetChild(1).GetComponent<Text>().text= miaoshuList[index].Split('\t')[1];
         
         PlayerPrefs.SetInt("newItemislock" + (index + 1), 1);
         root.GetChild(index + 1).GetChild(2).gameObject.SetActive(false);
